@@ -185,7 +185,7 @@ public static class Game
             return;
         }
         foreach (Piece p in GameObject.FindObjectsOfType<Piece>())
-            Console.WriteLine($"{p.PieceType()} {p.player} {p.transform.position} power {p.power}");
+            Console.WriteLine($"{p.PieceType()} {p.player} {p.transform.position} power {p.power} dancers {p.dancers.Count}");
         GameObject board = GameObject.Find("Board");
         if (board) Console.WriteLine("board " + (board.GetComponent<MeshRenderer>().material ? board.GetComponent<MeshRenderer>().material.name : "plain"));
     }

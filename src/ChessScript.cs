@@ -587,7 +587,7 @@ public class ChessScript : MonoBehaviour
         } else if (j ==1) {
             Piece[] las = GameObject.FindObjectsOfType<Piece>();
             foreach (Piece la in las) {
-                if (la.player == immediateturn) la.power --;
+                if (la.player == immediateturn && la.power > 0) la.power --;
             }
         }
     }

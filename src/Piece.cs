@@ -171,7 +171,7 @@ public class Piece : MonoBehaviour
         {
             power++;
         }
-        if (argument == 1)
+        if (argument == 1 && power > 0)
         {
             power--;
         }

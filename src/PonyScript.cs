@@ -142,6 +142,7 @@ public class PonyScript : Piece
                         bool shorthit = Physics.Raycast(transform.position + transform.forward * ff + Vector3.down * 4, Vector3.up, out hit, 8, mask);
                         if (!shorthit) nocharge = true;
                     }
+                    if (nocharge) return;
                     GetComponent<Rigidbody>().velocity = Vector3.zero;
                     transform.position = transform.position + Vector3.up * 0.1f;
                     // The jump force is fixed and does not depend on power.
