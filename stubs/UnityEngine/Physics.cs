@@ -160,15 +160,15 @@ public static class Physics {
     public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask) => Cast(origin, direction, radius, out hit, maxDistance, layerMask);
 
     /// <summary>
-    /// As in Unity, colliders that the cast already overlaps at its start are skipped, and a hit on
-    /// a collider of a body reports the body's transform.
+    /// As in Unity, colliders that already hold the start point are skipped, and a hit on a
+    /// collider of a body reports the body's transform.
     /// </summary>
     static bool Cast(Vector3 o, Vector3 d, float r, out RaycastHit hit, float maxDistance, int mask) {
         hit = default;
         float best = maxDistance;
         bool found = false;
         foreach (Collider c in Colliders()) {
-            if ((mask & (1 << c.gameObject.layer)) == 0 || (c.Closest(o) - o).magnitude <= r + 1e-4f) continue;
+            if ((mask & (1 << c.gameObject.layer)) == 0 || (c.Closest(o) - o).magnitude < 1e-4f) continue;
             float t = c.Enter(o, d.normalized, r);
             if (t < 0 || t > best) continue;
             best = t;
