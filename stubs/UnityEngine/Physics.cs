@@ -165,11 +165,12 @@ public static class Physics {
     /// </summary>
     static bool Cast(Vector3 o, Vector3 d, float r, out RaycastHit hit, float maxDistance, int mask) {
         hit = default;
+        d = d.normalized;
         float best = maxDistance;
         bool found = false;
         foreach (Collider c in Colliders()) {
             if ((mask & (1 << c.gameObject.layer)) == 0 || (c.Closest(o) - o).magnitude < 1e-4f) continue;
-            float t = c.Enter(o, d.normalized, r);
+            float t = c.Enter(o, d, r);
             if (t < 0 || t > best) continue;
             best = t;
             found = true;
