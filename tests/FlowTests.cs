@@ -7,14 +7,6 @@ public class FlowTests
 {
     static Text Instructions => GameObject.Find("Instructions").GetComponent<Text>();
 
-    static T Aim<T>(float x, float z, float degrees = 0) where T : Piece
-    {
-        T p = Play.Find<T>(x, z);
-        Play.Click(p.transform.position);
-        if (degrees != 0) Play.Turn(degrees);
-        return p;
-    }
-
     static void Type(params string[] keys)
     {
         foreach (string k in keys) Play.Feed("hold " + k, "frames 1", "release " + k, "frames 1");
@@ -27,7 +19,7 @@ public class FlowTests
     {
         Game.Start("HH", 1);
         ChessScript cs = Play.Chess;
-        Aim<PawnScript>(2, -10);
+        Play.Aim<PawnScript>(2, -10);
         Play.Feed("hold space", "frames 1", "release space", "frames 2");
         Assert.Equal("wait", cs.state);
         Assert.StartsWith("We're just looking", Instructions.text);
@@ -39,7 +31,7 @@ public class FlowTests
         Assert.Equal("moving", cs.state);
         Play.Feed("frames 20");
 
-        Aim<PawnScript>(-2, 10);
+        Play.Aim<PawnScript>(-2, 10);
         Play.Feed("hold space", "frames 1", "release space", "frames 1", "hold d", "frames 1", "release d", "frames 1");
         Assert.Equal(1, cs.turn);
         Assert.Equal(1f, Instructions.color.r);
@@ -116,14 +108,15 @@ public class FlowTests
         Play.Find<KingScript>(2, 14).transform.position = new Vector3(-14, 2, -2);
         Play.Find<PawnScript>(-10, -10).transform.position = new Vector3(-10, 2, -6);
         Play.Feed("frames 1");
-        Aim<PawnScript>(-10, -6, -45);
+        Play.Aim<PawnScript>(-10, -6, -45);
         Play.Feed("hold space", "frames 1", "release space", "frames 200");
         Assert.Equal("checkmate", cs.state);
         Assert.Same(Resources.Load<Material>("White"), GameObject.Find("Board").GetComponent<MeshRenderer>().material);
         Assert.Matches("^A - .* by white B - [^,]*$", string.Join(" ", Play.Clips[^3..]));
         int heard = Play.Clips.Length;
 
-        PawnScript pawn = Aim<PawnScript>(2, -10);
+        PawnScript pawn = Play.Find<PawnScript>(2, -10);
+        Play.Click(pawn.transform.position);
         Play.Feed("hold space", "frames 1", "release space", "frames 150");
         Assert.Equal(-10, pawn.transform.position.z);
         Assert.Equal("checkmate", cs.state);
@@ -139,7 +132,7 @@ public class FlowTests
         Play.Feed("frames 1");
         GameObject powerup = UnityEngine.Object.Instantiate(cs.PowerUp);
         powerup.transform.position = new Vector3(-2, 1.5f, -8);
-        QueenScript queen = Aim<QueenScript>(-2, -14);
+        QueenScript queen = Play.Aim<QueenScript>(-2, -14);
         Play.Feed("hold space", "frames 50", "release space", "frames 100");
         Assert.False(powerup);
         Assert.Equal(1, queen.power);
@@ -176,7 +169,7 @@ public class FlowTests
         Type("down", "down", "down", "down", "down", "down", "down", "down");
         Assert.All(GameObject.FindObjectsOfType<Piece>(), p => Assert.Equal(0, p.power));
 
-        PawnScript pawn = Aim<PawnScript>(2, -10);
+        PawnScript pawn = Play.Aim<PawnScript>(2, -10);
         Type(konami);
         Assert.Equal(1, pawn.power);
         Assert.Equal(0, Play.Find<PawnScript>(-2, -10).power);
@@ -192,13 +185,13 @@ public class FlowTests
         KingScript king = Play.Find<KingScript>(2, 14);
         king.transform.position = new Vector3(6, 2, 2);
         Play.Feed("frames 2");
-        RookScript rook = Aim<RookScript>(14, -14);
+        RookScript rook = Play.Aim<RookScript>(14, -14);
         Type(konami);
         Play.Feed("hold space", "frames 150", "release space", "frames 300");
         Assert.False(enemy);
         Assert.Equal("jumping", rook.state);
 
-        Aim<KingScript>(6, 2);
+        Play.Aim<KingScript>(6, 2);
         Type(konami);
         Play.Feed("hold space", "frames 1", "release space", "frames 120");
         Assert.InRange(king.transform.position.z, -0.5f, 1);

@@ -3,15 +3,6 @@ using Xunit;
 
 public class MoveTests
 {
-    static T Aim<T>(float x, float z, float degrees) where T : Piece
-    {
-        T p = Play.Find<T>(x, z);
-        Play.Click(p.transform.position);
-        Assert.Equal("aim", p.state);
-        if (degrees != 0) Play.Turn(degrees);
-        return p;
-    }
-
     static void Remove(float x, float z)
     {
         Object.Destroy(Play.Find<Piece>(x, z).gameObject);
@@ -29,7 +20,7 @@ public class MoveTests
         Assert.Equal("inactive", black.state);
         Assert.Equal("moving", Play.Chess.state);
 
-        PawnScript white = Aim<PawnScript>(2, -10, 0);
+        PawnScript white = Play.Aim<PawnScript>(2, -10, 0);
         Assert.Equal("inactive", Play.Chess.state);
         Play.Feed("hold escape", "frames 1", "release escape", "frames 1");
         Assert.Equal("inactive", white.state);
@@ -40,19 +31,19 @@ public class MoveTests
     public void PawnJumpsOneSquareOrTwoOnALongFirstPressAndNotSideways()
     {
         Game.Start("HH", 1);
-        PawnScript e = Aim<PawnScript>(2, -10, 0);
+        PawnScript e = Play.Aim<PawnScript>(2, -10, 0);
         Play.Feed("hold space", "frames 2", "release space", "frames 60");
         Assert.Equal("inactive", e.state);
         Assert.Equal(new[] { "e", "3" }, new[] { Play.Chess.PieceToxx(e), Play.Chess.PieceToyy(e) });
         Assert.Matches("^filler. pawn. e-. 3-.$", string.Join(" ", Play.Clips));
 
         Play.Feed("frames 60");
-        PawnScript black = Aim<PawnScript>(-2, 10, 0);
+        PawnScript black = Play.Aim<PawnScript>(-2, 10, 0);
         Play.Feed("hold space", "frames 20", "release space", "frames 60");
         Assert.Equal("5", Play.Chess.PieceToyy(black));
 
         Play.Feed("frames 60");
-        PawnScript h = Aim<PawnScript>(14, -10, 90);
+        PawnScript h = Play.Aim<PawnScript>(14, -10, 90);
         Play.Feed("hold space", "frames 2", "release space", "frames 10");
         Assert.Equal("aim", h.state);
         Assert.Equal(-10, h.transform.position.z);
@@ -65,7 +56,7 @@ public class MoveTests
         PawnScript enemy = Play.Find<PawnScript>(-2, 10);
         enemy.transform.position = new Vector3(-2, 2, -6);
         Remove(-2, -10);
-        Aim<PawnScript>(2, -10, -45);
+        Play.Aim<PawnScript>(2, -10, -45);
         Play.Feed("hold space", "frames 2", "release space", "frames 200");
         Assert.False(enemy);
         Assert.Equal(30, GameObject.FindObjectsOfType<Piece>().Length);
@@ -76,7 +67,7 @@ public class MoveTests
     public void KnightLandsAKnightMoveAway()
     {
         Game.Start("HH", 1);
-        PonyScript knight = Aim<PonyScript>(-10, -14, 30);
+        PonyScript knight = Play.Aim<PonyScript>(-10, -14, 30);
         Vector3 from = knight.transform.position;
         Play.Feed("hold space", "frames 1", "release space", "frames 100");
         Assert.InRange(Moved(knight, from), 4 * Mathf.Sqrt(5) - 1, 4 * Mathf.Sqrt(5) + 1);
@@ -89,7 +80,7 @@ public class MoveTests
     {
         Game.Start("HH", 1);
         Play.Find<BishopScript>(-6, -14.75f).transform.position = new Vector3(-6, 2, -6);
-        BishopScript bishop = Aim<BishopScript>(-6, -6, 45);
+        BishopScript bishop = Play.Aim<BishopScript>(-6, -6, 45);
         Vector3 from = bishop.transform.position;
         GameObject crosshair = bishop.transform.Find("CrossHair").gameObject;
         Play.Feed("hold space", "frames 50");
@@ -101,7 +92,7 @@ public class MoveTests
         Assert.Contains("bishop", string.Join(" ", Play.Clips));
 
         Play.Feed("frames 100");
-        BishopScript black = Aim<BishopScript>(6, 14.75f, 45);
+        BishopScript black = Play.Aim<BishopScript>(6, 14.75f, 45);
         Play.Feed("hold space", "frames 200", "release space", "frames 10");
         Assert.Equal("aim", black.state);
         Assert.Equal(-1, Play.Chess.immediateturn);
@@ -115,7 +106,7 @@ public class MoveTests
         PawnScript enemy = Play.Find<PawnScript>(-14, 10);
         enemy.transform.position = new Vector3(-14, 2, -6);
         Play.Feed("frames 1");
-        RookScript rook = Aim<RookScript>(-14, -14, 0);
+        RookScript rook = Play.Aim<RookScript>(-14, -14, 0);
         Play.Feed("hold space", "frames 100", "release space", "frames 10");
         Assert.Equal("jumping", rook.state);
         Play.Feed("frames 300");
@@ -123,7 +114,7 @@ public class MoveTests
         Assert.Equal("inactive", rook.state);
 
         Play.Feed("frames 60");
-        RookScript black = Aim<RookScript>(14, 14, 0);
+        RookScript black = Play.Aim<RookScript>(14, 14, 0);
         PawnScript friend = Play.Find<PawnScript>(14, 10);
         Play.Feed("hold space", "frames 100", "release space", "frames 60");
         Assert.Equal("inactive", black.state);
@@ -140,14 +131,14 @@ public class MoveTests
         PawnScript enemy = Play.Find<PawnScript>(-6, 10);
         enemy.transform.position = new Vector3(-2, 2, 2);
         Play.Feed("frames 1");
-        QueenScript queen = Aim<QueenScript>(-2, -14, 0);
+        QueenScript queen = Play.Aim<QueenScript>(-2, -14, 0);
         Play.Feed("hold space", "frames 150", "release space", "frames 300");
         Assert.False(enemy);
         Assert.Equal("inactive", queen.state);
         Assert.InRange(queen.transform.position.z, -5, 0);
 
         Play.Feed("frames 60");
-        QueenScript black = Aim<QueenScript>(-2, 14, 0);
+        QueenScript black = Play.Aim<QueenScript>(-2, 14, 0);
         Play.Feed("hold space", "frames 100", "release space", "frames 20");
         Assert.Equal("inactive", black.state);
         Assert.True(Play.Find<PawnScript>(-2, 10));
@@ -161,12 +152,12 @@ public class MoveTests
         king.transform.position = new Vector3(-6, 2, -2);
         Play.Find<KingScript>(2, 14).transform.position = new Vector3(6, 2, 2);
         Play.Feed("frames 1");
-        Aim<KingScript>(-6, -2, 0);
+        Play.Aim<KingScript>(-6, -2, 0);
         Play.Feed("hold space", "frames 1", "release space", "frames 100");
         Assert.Equal("c5", Play.Chess.PieceToxx(king) + Play.Chess.PieceToyy(king));
 
         Play.Feed("frames 100");
-        KingScript black = Aim<KingScript>(6, 2, 45);
+        KingScript black = Play.Aim<KingScript>(6, 2, 45);
         Play.Feed("hold space", "frames 1", "release space", "frames 100");
         Assert.Equal("e4", Play.Chess.PieceToxx(black) + Play.Chess.PieceToyy(black));
     }
@@ -179,7 +170,7 @@ public class MoveTests
         Remove(6, 14.75f);
         PawnScript pawn = Play.Find<PawnScript>(6, -10);
         pawn.transform.position = new Vector3(6, 2, 10);
-        Aim<PawnScript>(6, 10, 0);
+        Play.Aim<PawnScript>(6, 10, 0);
         Play.Feed("hold space", "frames 2", "release space", "frames 100");
         Assert.False(pawn);
         QueenScript queen = Play.Find<QueenScript>(6, 13.5f);

@@ -34,6 +34,18 @@ static class Play
     }
 
     /// <summary>
+    /// Clicks the piece of the side on turn at that square and turns it by the mouse.
+    /// </summary>
+    public static T Aim<T>(float x, float z, float degrees = 0) where T : Piece
+    {
+        T p = Find<T>(x, z);
+        Click(p.transform.position);
+        Xunit.Assert.Equal("aim", p.state);
+        if (degrees != 0) Turn(degrees);
+        return p;
+    }
+
+    /// <summary>
     /// Turns the aimed piece by the mouse, 3 degrees for each unit of Mouse X.
     /// </summary>
     public static void Turn(float degrees)
