@@ -77,7 +77,7 @@ public static class Game
         cam.SetActive(true);
 
         GameObject board = new GameObject("Board");
-        board.AddComponent<BoxCollider>().size = new Vector3(32, 1, 32);
+        board.AddComponent<BoxCollider>().size = new Vector3(32, 2, 32);
         board.AddComponent<MeshRenderer>();
         board.AddComponent<KeepBoardStraight>();
 
@@ -115,7 +115,7 @@ public static class Game
         GameObject trigger = Child(g, "Trigger");
         trigger.layer = g.layer;
         SphereCollider t = trigger.AddComponent<SphereCollider>();
-        t.radius = 1.6f;
+        t.radius = 1.2f;
         t.isTrigger = true;
         if (typeof(T) == typeof(PawnScript) || typeof(T) == typeof(PonyScript)) trigger.AddComponent<Damager>().damagemultiplier = 1;
         else trigger.AddComponent<InformParentAboutCollision>();
@@ -124,7 +124,7 @@ public static class Game
         g.transform.position = at;
         g.transform.rotation = Quaternion.Euler(0, player == 1 ? 0 : 180, 0);
         g.AddComponent<Rigidbody>();
-        g.AddComponent<SphereCollider>().radius = 1.5f;
+        g.AddComponent<SphereCollider>().radius = 1.0f;
         g.AddComponent<DropDie>();
         g.AddComponent<T>().player = player;
         if (typeof(T) == typeof(PawnScript)) g.AddComponent<ReachTurn>();

@@ -187,7 +187,7 @@ public class FlowTests
         Play.Feed("frames 2");
         RookScript rook = Play.Aim<RookScript>(14, -14);
         Type(konami);
-        Play.Feed("hold space", "frames 150", "release space", "frames 300");
+        Play.Feed("hold space", "frames 150", "release space", "frames 400");
         Assert.False(enemy);
         Assert.Equal("jumping", rook.state);
 

@@ -55,11 +55,11 @@ public class MoveTests
         Game.Start("HH", 1);
         PawnScript enemy = Play.Find<PawnScript>(-2, 10);
         enemy.transform.position = new Vector3(-2, 2, -6);
-        Remove(-2, -10);
+        Play.Feed("frames 1");
         Play.Aim<PawnScript>(2, -10, -45);
         Play.Feed("hold space", "frames 2", "release space", "frames 200");
         Assert.False(enemy);
-        Assert.Equal(30, GameObject.FindObjectsOfType<Piece>().Length);
+        Assert.Equal(31, GameObject.FindObjectsOfType<Piece>().Length);
         Assert.Equal(2, System.Array.FindAll(Play.Clips, c => c.StartsWith("pawn")).Length);
     }
 
@@ -132,14 +132,14 @@ public class MoveTests
         enemy.transform.position = new Vector3(-2, 2, 2);
         Play.Feed("frames 1");
         QueenScript queen = Play.Aim<QueenScript>(-2, -14, 0);
-        Play.Feed("hold space", "frames 150", "release space", "frames 300");
+        Play.Feed("hold space", "frames 150", "release space", "frames 400");
         Assert.False(enemy);
         Assert.Equal("inactive", queen.state);
-        Assert.InRange(queen.transform.position.z, -5, 0);
+        Assert.InRange(queen.transform.position.z, -5, 2);
 
         Play.Feed("frames 60");
         QueenScript black = Play.Aim<QueenScript>(-2, 14, 0);
-        Play.Feed("hold space", "frames 100", "release space", "frames 20");
+        Play.Feed("hold space", "frames 100", "release space", "frames 40");
         Assert.Equal("inactive", black.state);
         Assert.True(Play.Find<PawnScript>(-2, 10));
     }

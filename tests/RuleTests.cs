@@ -43,7 +43,10 @@ public class RuleTests
         PawnScript enemy = Play.Find<PawnScript>(6, 10);
         enemy.transform.position = new Vector3(6, 2, 2);
         Assert.True(Good(pawn, 45));
-        Play.Find<PawnScript>(6, -10).transform.position = new Vector3(6, 2, -2);
+        PawnScript friend = Play.Find<PawnScript>(6, -10);
+        friend.transform.position = new Vector3(6, 2, -2);
+        Assert.True(Good(pawn, 45));
+        friend.transform.position = new Vector3(4, 2, 0);
         Assert.False(Good(pawn, 45));
 
         enemy.transform.position = new Vector3(2, 2, 3);
