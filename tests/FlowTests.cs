@@ -128,8 +128,7 @@ public class FlowTests
     {
         Game.Start("HH", 1);
         ChessScript cs = Play.Chess;
-        UnityEngine.Object.Destroy(Play.Find<PawnScript>(-2, -10).gameObject);
-        Play.Feed("frames 1");
+        Play.Remove(-2, -10);
         GameObject powerup = UnityEngine.Object.Instantiate(cs.PowerUp);
         powerup.transform.position = new Vector3(-2, 1.5f, -8);
         QueenScript queen = Play.Aim<QueenScript>(-2, -14);

@@ -3,12 +3,6 @@ using Xunit;
 
 public class MoveTests
 {
-    static void Remove(float x, float z)
-    {
-        Object.Destroy(Play.Find<Piece>(x, z).gameObject);
-        Play.Feed("frames 1");
-    }
-
     static float Moved(Piece p, Vector3 from) => (new Vector3(p.transform.position.x, 0, p.transform.position.z) - new Vector3(from.x, 0, from.z)).magnitude;
 
     [Fact]
@@ -102,7 +96,7 @@ public class MoveTests
     public void RookKnocksAnEnemyAwayAndIsStoppedByAFriend()
     {
         Game.Start("HH", 1);
-        Remove(-14, -10);
+        Play.Remove(-14, -10);
         PawnScript enemy = Play.Find<PawnScript>(-14, 10);
         enemy.transform.position = new Vector3(-14, 2, -6);
         Play.Feed("frames 1");
@@ -127,7 +121,7 @@ public class MoveTests
     public void QueenStopsAtTheFirstEnemyOrFriendAtPowerZero()
     {
         Game.Start("HH", 1);
-        Remove(-2, -10);
+        Play.Remove(-2, -10);
         PawnScript enemy = Play.Find<PawnScript>(-6, 10);
         enemy.transform.position = new Vector3(-2, 2, 2);
         Play.Feed("frames 1");
@@ -166,8 +160,8 @@ public class MoveTests
     public void PawnOnTheFarRankBecomesAQueenOfItsSide()
     {
         Game.Start("HH", 1);
-        Remove(6, 10);
-        Remove(6, 14.75f);
+        Play.Remove(6, 10);
+        Play.Remove(6, 14.75f);
         PawnScript pawn = Play.Find<PawnScript>(6, -10);
         pawn.transform.position = new Vector3(6, 2, 10);
         Play.Aim<PawnScript>(6, 10, 0);

@@ -22,6 +22,12 @@ static class Play
         return null;
     }
 
+    public static void Remove(float x, float z)
+    {
+        Object.Destroy(Find<Piece>(x, z).gameObject);
+        Feed("frames 1");
+    }
+
     /// <summary>
     /// Clicks the pixel where the camera sees the point, for one frame.
     /// </summary>
