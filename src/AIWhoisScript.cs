@@ -13,6 +13,7 @@ public class AIWhoisScript : MonoBehaviour
     {
         if (dis != null && dis != this) {
             Destroy(gameObject); // We have had a previous component not get destroyed. ie: not dontdestroyonload
+            return;
         }
 
         dis = this;

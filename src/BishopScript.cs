@@ -169,6 +169,9 @@ public class BishopScript : Piece
                 if (((amAI == false && Input.GetKey(KeyCode.Escape)) || (amAI == true && Random.Range(0, 200) == 0))) {
                     state = "inactive";
                     cs.SendMessage("CancelMove");
+                    jumppressed = false;
+                    crosshair.GetComponent<SpriteRenderer>().enabled = false;
+                    return;
                 }
 
                 if ((amAI == false && Input.GetKeyDown(KeyCode.Space))) {

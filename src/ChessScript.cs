@@ -203,7 +203,7 @@ public class ChessScript : MonoBehaviour
    public string PieceToxx(Piece p) {
        // Squares are 4 units wide from -16, so x of -3 gives index 3, "d"; outside the board gives
        // "", which callers treat as off board.
-       int x = (int)((p.transform.position.x + 16f)/4f);
+       int x = (int)System.Math.Floor((p.transform.position.x + 16f)/4f);
        string letter = "";
        switch(x) {
            case 0:
@@ -235,7 +235,7 @@ public class ChessScript : MonoBehaviour
    }
 
    public string PieceToyy(Piece p) {
-       int y = (int)((p.transform.position.z + 16f)/4f);
+       int y = (int)System.Math.Floor((p.transform.position.z + 16f)/4f);
        string letter = "";
        switch(y) {
            case 0:
@@ -396,10 +396,10 @@ public class ChessScript : MonoBehaviour
         wannaposition += (float)turn*Vector3.right;
     }
     if (Input.GetKey ("q")) {
-        wannaposition += (float)turn*Vector3.up;
+        wannaposition += Vector3.up;
     }
     if (Input.GetKey ("e")) {
-        wannaposition += (float)turn*Vector3.down;
+        wannaposition += Vector3.down;
     }
     }
 

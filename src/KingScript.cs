@@ -57,6 +57,11 @@ public class KingScript : Piece
     float AIrotvel;
     int ddd;
     float AIturnstarted;
+    bool stepped; // set by each physics step; until the first one after a jump, velocity reads zero
+    public void FixedUpdate()
+    {
+        stepped = true;
+    }
     public override void Update()
     {
         base.Update();
@@ -107,6 +112,7 @@ public class KingScript : Piece
             {
                 state = "inactive";
                 cs.SendMessage("CancelMove");
+                return;
             }
 
 
@@ -140,6 +146,7 @@ public class KingScript : Piece
                         if (jumptype == "diagonal") GetComponent<Rigidbody>().AddForce(transform.forward * (350 / (power + 1)) + Vector3.up * 255); //diagonal jump
                         cs.SendMessage("NextTurn");
                         state = "jumping";
+                        stepped = false;
                     }
                 }
             }
@@ -150,7 +157,7 @@ public class KingScript : Piece
 
             // The move ends once speed drops below 0.2, and only then is the turn reported as
             // stopped.
-            if (GetComponent<Rigidbody>().velocity.magnitude < 0.2f)
+            if (stepped && GetComponent<Rigidbody>().velocity.magnitude < 0.2f)
             {
                 cs.IHaveStopped(this);
                 state = "inactive";

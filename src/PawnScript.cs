@@ -79,6 +79,11 @@ public class PawnScript : Piece
     float AIrotvel;
     int ddd;
     float AIturnstarted;
+    bool stepped; // set by each physics step; until the first one after a jump, velocity reads zero
+    public void FixedUpdate()
+    {
+        stepped = true;
+    }
     public override void Update()
     {
         base.Update();
@@ -152,6 +157,7 @@ public class PawnScript : Piece
             {
                 state = "inactive";
                 cs.SendMessage("CancelMove");
+                return;
             }
 
             if (!amAI && Input.GetKeyDown(KeyCode.Space))
@@ -175,10 +181,11 @@ public class PawnScript : Piece
                         float mFactor = 1;
                         // Only the first straight move may go long: 1.4 times the force if Space
                         // was held over 0.25 seconds, or at even odds for the AI.
-                        if (((Time.time - jumppressstarttime > 0.25f) || (amAI && Random.Range(0, 2) == 0)) && nevermoved && walkdir) mFactor = 1.4f;
+                        if (((!amAI && Time.time - jumppressstarttime > 0.25f) || (amAI && Random.Range(0, 2) == 0)) && nevermoved && walkdir) mFactor = 1.4f;
                         GetComponent<Rigidbody>().AddForce(transform.forward * 215 * mFactor + Vector3.up * 75 * mFactor); //normal move
                         cs.SendMessage("NextTurn");
                         state = "jumping";
+                        stepped = false;
                         // After this, long jumps are never allowed again for this pawn.
                         nevermoved = false;
                     }
@@ -188,7 +195,7 @@ public class PawnScript : Piece
         } else
         if (state == "jumping") {
 
-            if (GetComponent<Rigidbody>().velocity.magnitude < 0.2f)
+            if (stepped && GetComponent<Rigidbody>().velocity.magnitude < 0.2f)
             {
                 cs.IHaveStopped(this);
                 state = "inactive";

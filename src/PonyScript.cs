@@ -57,6 +57,11 @@ public class PonyScript : Piece
     float AIrotvel;
     int ddd;
     float AIturnstarted;
+    bool stepped; // set by each physics step; until the first one after a jump, velocity reads zero
+    public void FixedUpdate()
+    {
+        stepped = true;
+    }
 
 
     public override void Update()
@@ -116,6 +121,7 @@ public class PonyScript : Piece
             {
                 state = "inactive";
                 cs.SendMessage("CancelMove");
+                return;
             }
 
             if (ddd == 1 && GoodDirection())
@@ -149,6 +155,7 @@ public class PonyScript : Piece
                     GetComponent<Rigidbody>().AddForce(transform.forward * 210 + Vector3.up * 355); //normal move
                     cs.SendMessage("NextTurn");
                     state = "jumping";
+                    stepped = false;
                 }
             }
 
@@ -157,7 +164,7 @@ public class PonyScript : Piece
         {
 
             // The move ends once speed drops below 0.2.
-            if (GetComponent<Rigidbody>().velocity.magnitude < 0.2f)
+            if (stepped && GetComponent<Rigidbody>().velocity.magnitude < 0.2f)
             {
                 cs.IHaveStopped(this);
                 state = "inactive";

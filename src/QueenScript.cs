@@ -190,6 +190,9 @@ public class QueenScript : Piece {
             if ((!amAI && Input.GetKey(KeyCode.Escape)) || (amAI && Random.Range(0, 200) == 0)) {
                 state = "inactive";
                 cs.SendMessage("CancelMove");
+                jumppressed = false;
+                crosshair.GetComponent<SpriteRenderer>().enabled = false;
+                return;
             }
 
             if (!amAI && Input.GetKeyDown(KeyCode.Space)) {

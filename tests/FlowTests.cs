@@ -219,6 +219,21 @@ public class FlowTests
     }
 
     [Fact]
+    public void AnAIPawnsFirstStraightMoveIsLongAtEvenOdds()
+    {
+        var ranks = new System.Collections.Generic.List<string>();
+        for (int seed = 1; seed <= 5; seed++) {
+            Game.Start("AH", seed);
+            PawnScript e = Play.Find<PawnScript>(2, -10);
+            e.SendMessage("Clicked");
+            Play.Feed("frames 150");
+            ranks.Add(Play.Chess.PieceToyy(e));
+        }
+        Assert.Contains("3", ranks);
+        Assert.Contains("4", ranks);
+    }
+
+    [Fact]
     public void SquaresAreNamedOnTheBoardAndEmptyOffIt()
     {
         Game.Start("HH", 1);

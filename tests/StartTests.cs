@@ -72,5 +72,9 @@ public class StartTests
         Assert.Equal("SampleScene", SceneManager.loads[^1]);
         Assert.True(Play.Chess.isAI[1]);
         Assert.False(Play.Chess.isAI[-1]);
+
+        Play.Feed("hold escape", "frames 120", "release escape", "frames 2");
+        Assert.Equal("MenuScene", SceneManager.loads[^1]);
+        Assert.Single(GameObject.FindObjectsOfType<AIWhoisScript>());
     }
 }
