@@ -222,7 +222,8 @@ public class FlowTests
     public void AnAIPawnsFirstStraightMoveIsLongAtEvenOdds()
     {
         var ranks = new System.Collections.Generic.List<string>();
-        for (int seed = 1; seed <= 5; seed++) {
+        for (int seed = 1; seed <= 5; seed++)
+        {
             Game.Start("AH", seed);
             PawnScript e = Play.Find<PawnScript>(2, -10);
             e.SendMessage("Clicked");
