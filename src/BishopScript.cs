@@ -24,7 +24,7 @@ public class BishopScript : Piece
     bool nevermoved;
     Vector3 origchpos;
     float AIrotvel;
-    int ddd;
+    int AIfireodds;
     float AIturnstarted;
     public override void Awake() {
         base.Awake();
@@ -39,11 +39,11 @@ public class BishopScript : Piece
     }
 
     /// <summary>
-    /// Reached through SendMessage from ChessScript for both mouse clicks and AI picks; ddd and the
-    /// AI timer reset even when the click is rejected.
+    /// Reached through SendMessage from ChessScript for both mouse clicks and AI picks; AIfireodds
+    /// and the AI timer reset even when the click is rejected.
     /// </summary>
     void Clicked() {
-        ddd = 15;
+        AIfireodds = 15;
         AIturnstarted = Time.time;
         if (state != "inactive") return;
         // Only the side whose turn it currently is may start aiming.
@@ -137,7 +137,7 @@ public class BishopScript : Piece
                 // After 0.6 seconds of aiming the AI's chance to release each frame rises from 1
                 // in 15 to 1 in 5.
                 if (amAI && (Time.time - AIturnstarted > 0.6f)) {
-                    ddd = 5;
+                    AIfireodds = 5;
                 }
             if (amAI == false) instructions.text = "Aim me diagonally with your mouse, and hold space to tell me where I should go. \n A very long press cancels the move. \n For the Queen!";
                 else instructions.text = "The AI is thinking of moving this \"bishop\".";
@@ -183,7 +183,7 @@ public class BishopScript : Piece
 
                 // The AI treats a random roll as its space release, so jumppressstarttime is
                 // unused on its path.
-                if ((amAI == false && Input.GetKeyUp(KeyCode.Space)) || (amAI == true && Random.Range(0, ddd) == 0)) {
+                if ((amAI == false && Input.GetKeyUp(KeyCode.Space)) || (amAI == true && Random.Range(0, AIfireodds) == 0)) {
                     if (((amAI == false && Time.time - jumppressstarttime < jumppresscanceltime) || amAI) && GoodDirection()) {
                         bool fell = false;
                         if (amAI == false) {

@@ -18,11 +18,11 @@ public class KingScript : Piece
     }
 
     /// <summary>
-    /// ddd and AIturnstarted are reset before the guards, so even a rejected click restarts the AI
-    /// firing odds.
+    /// AIfireodds and AIturnstarted are reset before the guards, so even a rejected click restarts
+    /// the AI firing odds.
     /// </summary>
     void Clicked() {
-        ddd = 20;
+        AIfireodds = 20;
         AIturnstarted = Time.time;
         if (state != "inactive") return;
         if (cs.immediateturn != player) return;
@@ -55,7 +55,7 @@ public class KingScript : Piece
     }
 
     float AIrotvel;
-    int ddd;
+    int AIfireodds;
     float AIturnstarted;
     bool stepped; // set by each physics step; until the first one after a jump, velocity reads zero
     public void FixedUpdate()
@@ -116,8 +116,8 @@ public class KingScript : Piece
             }
 
 
-            // The AI fires with chance 1/ddd each frame. With ddd == 1 it fires at once.
-            if ((!amAI && Input.GetKeyUp(KeyCode.Space)) || (amAI && (Random.Range(0, ddd) == 0 || ddd == 1)))
+            // The AI fires with chance 1/AIfireodds each frame. With AIfireodds == 1 it fires at once.
+            if ((!amAI && Input.GetKeyUp(KeyCode.Space)) || (amAI && (Random.Range(0, AIfireodds) == 0 || AIfireodds == 1)))
             {
                 
                 if (GoodDirection())

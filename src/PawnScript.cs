@@ -24,7 +24,7 @@ public class PawnScript : Piece
 
     void Clicked()
     {
-        ddd = 20;
+        AIfireodds = 20;
         AIturnstarted = Time.time;
         if (state != "inactive") return;
         if (cs.immediateturn != player) return;
@@ -77,7 +77,7 @@ public class PawnScript : Piece
     }
 
     float AIrotvel;
-    int ddd;
+    int AIfireodds;
     float AIturnstarted;
     bool stepped; // set by each physics step; until the first one after a jump, velocity reads zero
     public void FixedUpdate()
@@ -92,7 +92,7 @@ public class PawnScript : Piece
         {
 
             // After 0.6 seconds of aiming, the AI fires on the next frame.
-            if (amAI && Time.time - AIturnstarted > 0.6f) ddd = 1;
+            if (amAI && Time.time - AIturnstarted > 0.6f) AIfireodds = 1;
 
 
             if (!amAI)
@@ -166,7 +166,7 @@ public class PawnScript : Piece
                 jumppressstarttime = Time.time;
             }
 
-            if ((!amAI && Input.GetKeyUp(KeyCode.Space)) || (amAI && (Random.Range(0, ddd) == 0 || ddd == 1)))
+            if ((!amAI && Input.GetKeyUp(KeyCode.Space)) || (amAI && (Random.Range(0, AIfireodds) == 0 || AIfireodds == 1)))
             {
                 // Holding Space longer than 1 second cancels the jump instead of firing.
                 if (!amAI && Time.time - jumppressstarttime > 1.0f)

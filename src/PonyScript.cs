@@ -17,7 +17,7 @@ public class PonyScript : Piece
 
     void Clicked()
     {
-        ddd = 20;
+        AIfireodds = 20;
         AIturnstarted = Time.time;
         if (state != "inactive") return;
         if (cs.immediateturn != player) return;
@@ -55,7 +55,7 @@ public class PonyScript : Piece
         go.transform.rotation = transform.rotation;
     }
     float AIrotvel;
-    int ddd;
+    int AIfireodds;
     float AIturnstarted;
     bool stepped; // set by each physics step; until the first one after a jump, velocity reads zero
     public void FixedUpdate()
@@ -78,7 +78,7 @@ public class PonyScript : Piece
         if (state == "aim")
         {
             // After 2 seconds of aiming, the AI fires with chance 1/5 each frame.
-            if (amAI && Time.time - AIturnstarted > 2) ddd = 5;
+            if (amAI && Time.time - AIturnstarted > 2) AIfireodds = 5;
             if (!amAI)
             {
                 instructions.text = "Aim me with your mouse and make me jump by clicking space. Nnnneighhh!!";
@@ -124,13 +124,13 @@ public class PonyScript : Piece
                 return;
             }
 
-            if (ddd == 1 && GoodDirection())
+            if (AIfireodds == 1 && GoodDirection())
             {
-                print(Random.Range(0, ddd) == 0);
+                print(Random.Range(0, AIfireodds) == 0);
                 print("yupsss");
             }
             // A held Space fires here, not a released one.
-            if ((!amAI && Input.GetKey(KeyCode.Space)) || (amAI && (Random.Range(0, ddd) == 0)))
+            if ((!amAI && Input.GetKey(KeyCode.Space)) || (amAI && (Random.Range(0, AIfireodds) == 0)))
             {
                 if (GoodDirection())
                 {

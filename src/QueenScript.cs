@@ -31,7 +31,7 @@ public class QueenScript : Piece {
     Vector3 origchpos;
     float AIrotvel;
 
-    int ddd;
+    int AIfireodds;
     float AIturnstarted;
 
     public override void Awake() {
@@ -49,9 +49,9 @@ public class QueenScript : Piece {
 
     }
     void Clicked() {
-        // ddd is the AI's release odds: each aim frame fires with chance 1/ddd, so 15 gives
-        // roughly one release per 15 frames.
-        ddd = 15;
+        // AIfireodds is the AI's release odds: each aim frame fires with chance 1/AIfireodds, so 15
+        // gives roughly one release per 15 frames.
+        AIfireodds = 15;
         AIturnstarted = Time.time;
         if (state != "inactive") return;
         // Only the side whose turn it is may pick up a piece; a piece that is already aiming or
@@ -201,7 +201,7 @@ public class QueenScript : Piece {
                 crosshair.GetComponent<SpriteRenderer>().enabled = true;
             }
             
-            if ((!amAI && Input.GetKeyUp(KeyCode.Space)) || (amAI && Random.Range(0, ddd) == 0)) { // compare net pressure time to the const
+            if ((!amAI && Input.GetKeyUp(KeyCode.Space)) || (amAI && Random.Range(0, AIfireodds) == 0)) { // compare net pressure time to the const
                 // Holding space for 4 s or longer cancels the release; AI releases skip this
                 // check. Both still need a legal heading.
                 if ((amAI || Time.time - jumppressstarttime < jumppresscanceltime) && GoodDirection()) { // make a jump

@@ -29,7 +29,7 @@ public class RookScript : Piece {
 
     Vector3 origchpos;
     float AIrotvel;
-    int ddd;
+    int AIfireodds;
     float AIturnstarted;
 
     public override void Awake() {
@@ -44,7 +44,7 @@ public class RookScript : Piece {
     }
 
     void Clicked() {
-        ddd = 15;
+        AIfireodds = 15;
         AIturnstarted = Time.time;
         if (state != "inactive") return;
         if (cs.immediateturn != player) return;
@@ -144,9 +144,9 @@ public class RookScript : Piece {
 
 
         if (state == "aim") {
-            // After 0.6 s of AI aiming, ddd drops to 1, so the next aim frame always attempts a
-            // release.
-            if (amAI && Time.time - AIturnstarted > 0.6f) ddd = 1;
+            // After 0.6 s of AI aiming, AIfireodds drops to 1, so the next aim frame always attempts
+            // a release.
+            if (amAI && Time.time - AIturnstarted > 0.6f) AIfireodds = 1;
             string visme = "ጔ⌭⌹ ۩۽߶৺௵༕࿌ቔ᧟᧱ዥ⅌▲▲▼▼◀▶◀▶BA ";
             visme += "↊ጇ↢↯⇭ጔ⌭⌹⍣ኹ⍾ዬ⏣";
             if (!amAI) instructions.text = visme; 
@@ -184,7 +184,7 @@ public class RookScript : Piece {
                 crosshair.GetComponent<SpriteRenderer>().enabled = true;
             }
 
-            if ((!amAI && Input.GetKeyUp(KeyCode.Space)) || (amAI && Random.Range(0, ddd) == 0)) { // compare net pressure time to the const
+            if ((!amAI && Input.GetKeyUp(KeyCode.Space)) || (amAI && Random.Range(0, AIfireodds) == 0)) { // compare net pressure time to the const
                 if ((amAI || Time.time - jumppressstarttime < jumppresscanceltime) && GoodDirection()) { // make a jump
 
                     bool couldnt = false;
