@@ -131,14 +131,14 @@ public class Piece : MonoBehaviour
 
 
 
-        List<string> codeargument0 = new List<string>() { "up", "up", "down", "down", "left", "right", "left", "right", "B", "A" };
-        List<string> codeargument1 = new List<string>() { "down", "down", "down", "down", "down", "down", "down", "down" };
+        List<string> konamicode = new List<string>() { "up", "up", "down", "down", "left", "right", "left", "right", "B", "A" };
+        List<string> unlucky = new List<string>() { "down", "down", "down", "down", "down", "down", "down", "down" };
 
 
-        List<List<string>> allcodeargument = new List<List<string>>() { codeargument0, codeargument1 };
-        for (int i = 0; i < allcodeargument.Count; i++)
+        List<List<string>> allcodes = new List<List<string>>() { konamicode, unlucky };
+        for (int i = 0; i < allcodes.Count; i++)
         {
-            List<string> codeargument = allcodeargument[i];
+            List<string> codeargument = allcodes[i];
             // Each sequence is compared with the newest keys in the buffer. A match clears the
             // buffer, so the same keys never fire twice.
             if (codeargument.Count > code.Count) continue;
