@@ -149,30 +149,30 @@ public class ChessScript : MonoBehaviour
 
        int wordselect = Random.Range(0, 5);
        string phase1 = "";
-       bool phase2 = false;
+       bool phraseafter = false;
        bool invertfirst = false;
        // Phrases with a trailing dash come before the piece name; leading dash ones come after;
        // case 4 names the capturing side first.
        switch(wordselect) {
            case 0:
            phase1 = "A swift elimination of-";
-           phase2 = false;
+           phraseafter = false;
            break;
            case 1:
            phase1 = "-has fallen off the board";
-           phase2 = true;
+           phraseafter = true;
            break;
            case 2:
            phase1 = "-masterfully eliminated there";
-           phase2 = true;
+           phraseafter = true;
            break;
            case 3:
            phase1 = "Oh dear there goes-";
-           phase2 = false;
+           phraseafter = false;
            break;
            case 4:
            phase1 = "-takes out the opponents-";
-           phase2 = false;
+           phraseafter = false;
            invertfirst = true;
            break;
        }
@@ -183,7 +183,7 @@ public class ChessScript : MonoBehaviour
            priorities.Add(3);
        }
 
-       if (!phase2) {
+       if (!phraseafter) {
        playqueue.Add(Resources.Load<AudioClip>("Sounds/eatings/" + phase1));
        priorities.Add(3);
        }
@@ -193,14 +193,14 @@ public class ChessScript : MonoBehaviour
        }
        playqueue.Add(Resources.Load<AudioClip>("Sounds/nappulat/" + type+cc));
        priorities.Add(3);
-       if (phase2) {
+       if (phraseafter) {
        playqueue.Add(Resources.Load<AudioClip>("Sounds/eatings/" + phase1));
        priorities.Add(3);
        }
 
    }
 
-   public string PieceToxx(Piece p) {
+   public string PieceToFile(Piece p) {
        // Squares are 4 units wide from -16, so x of -3 gives index 3, "d"; outside the board gives
        // "", which callers treat as off board.
        int x = (int)System.Math.Floor((p.transform.position.x + 16f)/4f);
@@ -234,7 +234,7 @@ public class ChessScript : MonoBehaviour
        return letter;
    }
 
-   public string PieceToyy(Piece p) {
+   public string PieceToRank(Piece p) {
        int y = (int)System.Math.Floor((p.transform.position.z + 16f)/4f);
        string letter = "";
        switch(y) {
@@ -278,9 +278,9 @@ public class ChessScript : MonoBehaviour
    /// Announces the landed piece and its square, for example knight then e then 4, at priority 2.
    /// </summary>
    public void IHaveStopped(Piece p) {
-       string xx = PieceToxx(p);
-       string yy = PieceToyy(p);
-       if (xx == "" || yy == "") return; // Dead
+       string file = PieceToFile(p);
+       string rank = PieceToRank(p);
+       if (file == "" || rank == "") return; // Dead
 
 
        string player = PieceToPlayer(p);
@@ -292,8 +292,8 @@ public class ChessScript : MonoBehaviour
 
 
        playqueue.Add(Resources.Load<AudioClip>("Sounds/nappulat/" + type+cc1));
-       playqueue.Add(Resources.Load<AudioClip>("Sounds/ruudut/" + xx + "-" + sq1));
-       playqueue.Add(Resources.Load<AudioClip>("Sounds/ruudut/" + yy + "-" + sq2));
+       playqueue.Add(Resources.Load<AudioClip>("Sounds/ruudut/" + file + "-" + sq1));
+       playqueue.Add(Resources.Load<AudioClip>("Sounds/ruudut/" + rank + "-" + sq2));
        priorities.Add(2);
        priorities.Add(2);
        priorities.Add(2);
@@ -580,28 +580,28 @@ public class ChessScript : MonoBehaviour
     /// </summary>
     public void ProcessCode(int j) {
         if (j == 0) {
-            Piece[] las = GameObject.FindObjectsOfType<Piece>();
-            foreach (Piece la in las) {
-                if (la.player == immediateturn) la.power ++;
+            Piece[] all = GameObject.FindObjectsOfType<Piece>();
+            foreach (Piece piece in all) {
+                if (piece.player == immediateturn) piece.power ++;
             }
         } else if (j ==1) {
-            Piece[] las = GameObject.FindObjectsOfType<Piece>();
-            foreach (Piece la in las) {
-                if (la.player == immediateturn && la.power > 0) la.power --;
+            Piece[] all = GameObject.FindObjectsOfType<Piece>();
+            foreach (Piece piece in all) {
+                if (piece.player == immediateturn && piece.power > 0) piece.power --;
             }
         }
     }
 
-    Piece RandomPiece(int play) {
-        Piece[] las = GameObject.FindObjectsOfType<Piece>();
+    Piece RandomPiece(int player) {
+        Piece[] all = GameObject.FindObjectsOfType<Piece>();
             
         List<Piece> pieces = new List<Piece>();
-        foreach (Piece la in las) {
-                if (la.player == play) pieces.Add(la);
+        foreach (Piece piece in all) {
+                if (piece.player == player) pieces.Add(piece);
             }
         // Returns null when the side has no pieces, which Update then sends a message to.
         if (pieces.Count == 0) return null;
-        int kk = Random.Range(0, pieces.Count);
-        return pieces[kk];
+        int pick = Random.Range(0, pieces.Count);
+        return pieces[pick];
     }
 }

@@ -228,7 +228,7 @@ public class FlowTests
             PawnScript e = Play.Find<PawnScript>(2, -10);
             e.SendMessage("Clicked");
             Play.Feed("frames 150");
-            ranks.Add(Play.Chess.PieceToyy(e));
+            ranks.Add(Play.Chess.PieceToRank(e));
         }
         Assert.Contains("3", ranks);
         Assert.Contains("4", ranks);
@@ -240,7 +240,7 @@ public class FlowTests
         Game.Start("HH", 1);
         ChessScript cs = Play.Chess;
         Piece p = Play.Find<PawnScript>(2, -10);
-        Func<float, float, string> name = (x, z) => { p.transform.position = new Vector3(x, 2, z); return cs.PieceToxx(p) + "|" + cs.PieceToyy(p); };
+        Func<float, float, string> name = (x, z) => { p.transform.position = new Vector3(x, 2, z); return cs.PieceToFile(p) + "|" + cs.PieceToRank(p); };
         Assert.Equal(new[] { "a|1", "h|8", "d|5", "|3", "e|" }, new[] { name(-15.9f, -15.9f), name(15.9f, 15.9f), name(-3, 1), name(16.5f, -7), name(2, -21) });
     }
 

@@ -28,13 +28,13 @@ public class MoveTests
         PawnScript e = Play.Aim<PawnScript>(2, -10, 0);
         Play.Feed("hold space", "frames 2", "release space", "frames 60");
         Assert.Equal("inactive", e.state);
-        Assert.Equal(new[] { "e", "3" }, new[] { Play.Chess.PieceToxx(e), Play.Chess.PieceToyy(e) });
+        Assert.Equal(new[] { "e", "3" }, new[] { Play.Chess.PieceToFile(e), Play.Chess.PieceToRank(e) });
         Assert.Matches("^filler. pawn. e-. 3-.$", string.Join(" ", Play.Clips));
 
         Play.Feed("frames 60");
         PawnScript black = Play.Aim<PawnScript>(-2, 10, 0);
         Play.Feed("hold space", "frames 20", "release space", "frames 60");
-        Assert.Equal("5", Play.Chess.PieceToyy(black));
+        Assert.Equal("5", Play.Chess.PieceToRank(black));
 
         Play.Feed("frames 60");
         PawnScript h = Play.Aim<PawnScript>(14, -10, 90);
@@ -65,7 +65,7 @@ public class MoveTests
         Vector3 from = knight.transform.position;
         Play.Feed("hold space", "frames 1", "release space", "frames 100");
         Assert.InRange(Moved(knight, from), 4 * Mathf.Sqrt(5) - 1, 4 * Mathf.Sqrt(5) + 1);
-        Assert.Equal("c3", Play.Chess.PieceToxx(knight) + Play.Chess.PieceToyy(knight));
+        Assert.Equal("c3", Play.Chess.PieceToFile(knight) + Play.Chess.PieceToRank(knight));
         Assert.Contains("knight", string.Join(" ", Play.Clips));
     }
 
@@ -148,12 +148,12 @@ public class MoveTests
         Play.Feed("frames 1");
         Play.Aim<KingScript>(-6, -2, 0);
         Play.Feed("hold space", "frames 1", "release space", "frames 100");
-        Assert.Equal("c5", Play.Chess.PieceToxx(king) + Play.Chess.PieceToyy(king));
+        Assert.Equal("c5", Play.Chess.PieceToFile(king) + Play.Chess.PieceToRank(king));
 
         Play.Feed("frames 100");
         KingScript black = Play.Aim<KingScript>(6, 2, 45);
         Play.Feed("hold space", "frames 1", "release space", "frames 100");
-        Assert.Equal("e4", Play.Chess.PieceToxx(black) + Play.Chess.PieceToyy(black));
+        Assert.Equal("e4", Play.Chess.PieceToFile(black) + Play.Chess.PieceToRank(black));
     }
 
     [Fact]
