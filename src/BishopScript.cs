@@ -152,7 +152,7 @@ public class BishopScript : Piece
                     float mouseX = Input.GetAxis("Mouse X");
                     float mouseY = Input.GetAxis("Mouse Y");
                     float magn = 3;
-                    transform.Rotate(0 , (float)mouseX * magn, 0);
+                    transform.Rotate(0 , mouseX * magn, 0);
                 } else {
                     AIrotvel += Random.Range(-0.5f, 0.5f);
                     transform.Rotate( 0, AIrotvel, 0);

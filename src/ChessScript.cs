@@ -321,7 +321,7 @@ public class ChessScript : MonoBehaviour
    }
 
    float AngleBetweenTwoPoints(Vector3 a, Vector3 b) {
-        return Mathf.Atan2(a.y - b.y, a.x - b.x) * 57.29578f;
+        return Mathf.Atan2(a.y - b.y, a.x - b.x) * Mathf.Rad2Deg;
     }
 
    /// <summary>
@@ -384,16 +384,16 @@ public class ChessScript : MonoBehaviour
     if (state == "moving" || state == "checkmate") {
     if (Input.GetKey ("w")) {
         // Scaling by turn mirrors the controls for side -1, whose camera faces the other way.
-        wannaposition += (float)turn*Vector3.forward;
+        wannaposition += turn*Vector3.forward;
     }
     if (Input.GetKey ("s")) {
-        wannaposition += (float)turn*Vector3.back;
+        wannaposition += turn*Vector3.back;
     }
     if (Input.GetKey ("a")) {
-        wannaposition += (float)turn*Vector3.left ;
+        wannaposition += turn*Vector3.left ;
     }
     if (Input.GetKey ("d")) {
-        wannaposition += (float)turn*Vector3.right;
+        wannaposition += turn*Vector3.right;
     }
     if (Input.GetKey ("q")) {
         wannaposition += Vector3.up;

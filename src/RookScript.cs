@@ -92,7 +92,7 @@ public class RookScript : Piece {
             
             // The rook's own speed is divided by 3, then 2, then 1 as power rises to 2 and beyond,
             // so stronger rooks keep their momentum through hits.
-            GetComponent<Rigidbody>().velocity = GetComponent<Rigidbody>().velocity / (float)(3 - Mathf.Min(power, 2));
+            GetComponent<Rigidbody>().velocity = GetComponent<Rigidbody>().velocity / (3 - Mathf.Min(power, 2));
 
             if (power == 0) StopJump();
 

@@ -83,6 +83,7 @@ public struct Quaternion {
 }
 
 public static class Mathf {
+    public const float Rad2Deg = 180f / MathF.PI;
     public static float Abs(float f) => MathF.Abs(f);
     public static int Min(int a, int b) => Math.Min(a, b);
     public static float Atan2(float y, float x) => MathF.Atan2(y, x);
