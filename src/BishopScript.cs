@@ -197,8 +197,8 @@ public class BishopScript : Piece
                             var mask = 1 << LayerMask.NameToLayer("Default");
                             
                             RaycastHit hit;
-                            bool res = Physics.Raycast(transform.position+asklength*transform.forward+Vector3.down*4, Vector3.up, out hit, 8, mask);
-                            if (!res) fell = true;
+                            bool boardhit = Physics.Raycast(transform.position+asklength*transform.forward+Vector3.down*4, Vector3.up, out hit, 8, mask);
+                            if (!boardhit) fell = true;
                             
                             jumplength = asklength;
                             jumpleft = asklength;

@@ -89,11 +89,11 @@ public class QueenScript : Piece {
     }
 
     public override void InformHit(Collider c) {
-        int itspl = c.transform.GetComponent<Piece>().player; 
-        if (itspl != player) {
+        int otherplayer = c.transform.GetComponent<Piece>().player; 
+        if (otherplayer != player) {
             Vector3 v = (c.transform.position - transform.position);
 
-            float proh = Vector3.Dot(v, transform.forward);
+            float pr = Vector3.Dot(v, transform.forward);
 
             v = new Vector3(v.x, 0f, v.z);
 
@@ -215,26 +215,26 @@ public class QueenScript : Piece {
                         // The AI picks a random whole length from 0 to 31. It gives up if a ray
                         // cast upward from 4 units below the landing point finds no Default-layer
                         // ground within 8 units, or if a friendly piece lies within 4 units ahead.
-                        float baj = Random.Range(0, 32);
-                        LayerMask lm = 1 << LayerMask.NameToLayer("Default");
-                        RaycastHit tengoque;
-                        bool iascend = Physics.Raycast(transform.position + transform.forward * baj + Vector3.down * 4f, Vector3.up,
-                            out tengoque,
-                            8f, lm);
-                        if (!iascend) couldnt = true;
-                        jumplength = baj;
-                        jumpleft = baj;
+                        float asklength = Random.Range(0, 32);
+                        LayerMask mask = 1 << LayerMask.NameToLayer("Default");
+                        RaycastHit hit;
+                        bool boardhit = Physics.Raycast(transform.position + transform.forward * asklength + Vector3.down * 4f, Vector3.up,
+                            out hit,
+                            8f, mask);
+                        if (!boardhit) couldnt = true;
+                        jumplength = asklength;
+                        jumpleft = asklength;
                         
-                        LayerMask lmp;
+                        LayerMask ownmask;
                         // Player 1 tests against the White layer and the other player against
-                        // Black, so lmp is this side's own pieces.
-                        if (player == 1) lmp = 1 << LayerMask.NameToLayer("White");
-                        else lmp = 1 << LayerMask.NameToLayer("Black");
+                        // Black, so ownmask is this side's own pieces.
+                        if (player == 1) ownmask = 1 << LayerMask.NameToLayer("White");
+                        else ownmask = 1 << LayerMask.NameToLayer("Black");
 
 
-                        bool mycol = Physics.SphereCast(transform.position, 1.5f, transform.forward, out tengoque, 4f, lmp)
-                                  || Physics.Raycast(transform.position, transform.forward, out tengoque, 4f, lmp);
-                        if (mycol) couldnt = true;
+                        bool ownhit = Physics.SphereCast(transform.position, 1.5f, transform.forward, out hit, 4f, ownmask)
+                                  || Physics.Raycast(transform.position, transform.forward, out hit, 4f, ownmask);
+                        if (ownhit) couldnt = true;
                     }
                     if (!couldnt) {
 

@@ -71,8 +71,8 @@ public class RookScript : Piece {
     }
 
     public override void InformHit(Collider c) {
-        int itspl = c.transform.GetComponent<Piece>().player; 
-        if (itspl != player) {
+        int otherplayer = c.transform.GetComponent<Piece>().player; 
+        if (otherplayer != player) {
             Vector3 v = (c.transform.position - transform.position);
             float pr = Vector3.Dot(v, transform.right);
             // Removing the component along the rook's right axis and normalizing gives a unit
@@ -87,8 +87,8 @@ public class RookScript : Piece {
             c.GetComponent<Rigidbody>().AddForce(v * 900f * 1f + Vector3.up * 300f * 1f);
             c.GetComponent<Rigidbody>().rotation = Quaternion.Euler(Random.Range(-180, 180), Random.Range(-180, 180), Random.Range(-180, 180));
             // Spin on a struck enemy scales with power: 30, 60, 90 per axis for power 0, 1, 2.
-            float howm = 30 * (power + 1);
-            c.GetComponent<Rigidbody>().angularVelocity = new Vector3(Random.Range(-howm, howm), Random.Range(-howm, howm), Random.Range(-howm, howm));
+            float spin = 30 * (power + 1);
+            c.GetComponent<Rigidbody>().angularVelocity = new Vector3(Random.Range(-spin, spin), Random.Range(-spin, spin), Random.Range(-spin, spin));
             
             // The rook's own speed is divided by 3, then 2, then 1 as power rises to 2 and beyond,
             // so stronger rooks keep their momentum through hits.
@@ -193,24 +193,24 @@ public class RookScript : Piece {
                         jumplength = JumpLengthFromTime();
                         jumpleft = JumpLengthFromTime();
                     } else {
-                        float baj = Random.Range(0, 32);
-                        LayerMask lm = 1 << LayerMask.NameToLayer("Default");
-                        RaycastHit tengoque;
-                        bool iascend = Physics.Raycast(transform.position + transform.forward * baj + Vector3.down * 4f, Vector3.up,
-                            out tengoque,
-                            8f, lm);
-                        if (!iascend) couldnt = true;
-                        jumplength = baj;
-                        jumpleft = baj;
+                        float asklength = Random.Range(0, 32);
+                        LayerMask mask = 1 << LayerMask.NameToLayer("Default");
+                        RaycastHit hit;
+                        bool boardhit = Physics.Raycast(transform.position + transform.forward * asklength + Vector3.down * 4f, Vector3.up,
+                            out hit,
+                            8f, mask);
+                        if (!boardhit) couldnt = true;
+                        jumplength = asklength;
+                        jumpleft = asklength;
 
-                        LayerMask lmp;
-                        if (player == 1) lmp = 1 << LayerMask.NameToLayer("White");
-                        else lmp = 1 << LayerMask.NameToLayer("Black");
+                        LayerMask ownmask;
+                        if (player == 1) ownmask = 1 << LayerMask.NameToLayer("White");
+                        else ownmask = 1 << LayerMask.NameToLayer("Black");
 
 
-                        bool mycol = Physics.SphereCast(transform.position, 1.5f, transform.forward, out tengoque, 4f, lmp)
-                                  || Physics.Raycast(transform.position, transform.forward, out tengoque, 4f, lmp);
-                        if (mycol) couldnt = true;
+                        bool ownhit = Physics.SphereCast(transform.position, 1.5f, transform.forward, out hit, 4f, ownmask)
+                                  || Physics.Raycast(transform.position, transform.forward, out hit, 4f, ownmask);
+                        if (ownhit) couldnt = true;
                     }
                     if (!couldnt) {
 
