@@ -174,7 +174,7 @@ public class KingScript : Piece
     public override void InformHit(Collider c)
     {
         // c must carry a Piece component.
-        int turnplayer = c.transform.GetComponent<Piece>().player;
+        int otherplayer = c.transform.GetComponent<Piece>().player;
 
         bool hitenemy = true;
 

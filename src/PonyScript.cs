@@ -142,10 +142,10 @@ public class PonyScript : Piece
                         LayerMask mask = (1 << LayerMask.NameToLayer("Default"));
                         RaycastHit hit;
                         // 4√5 ≈ 8.94 is the knight's reach on 4-unit squares: √(4² + 8²).
-                        float ff = 4 * Mathf.Sqrt(5);
+                        float reach = 4 * Mathf.Sqrt(5);
                         // The ray starts 4 below the landing point and looks 8 up for
                         // Default-layer geometry there.
-                        bool shorthit = Physics.Raycast(transform.position + transform.forward * ff + Vector3.down * 4, Vector3.up, out hit, 8, mask);
+                        bool shorthit = Physics.Raycast(transform.position + transform.forward * reach + Vector3.down * 4, Vector3.up, out hit, 8, mask);
                         if (!shorthit) nocharge = true;
                     }
                     if (nocharge) return;

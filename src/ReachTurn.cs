@@ -7,21 +7,21 @@ using UnityEngine;
 public class ReachTurn : MonoBehaviour {
 
     void Update() {
-        float tempr = GetComponent<Piece>().player * 12;
-        float tempr2 = GetComponent<Piece>().player * 17;
-        if (tempr > tempr2) {
-            float te = tempr;
-            tempr = tempr2;
-            tempr2 = te;
+        float zlow = GetComponent<Piece>().player * 12;
+        float zhigh = GetComponent<Piece>().player * 17;
+        if (zlow > zhigh) {
+            float swap = zlow;
+            zlow = zhigh;
+            zhigh = swap;
         }
         // The speed threshold means a piece only promotes once it has come to rest in the zone,
         // not while passing through it.
-        if (transform.position.z > tempr && transform.position.z < tempr2 && GetComponent<Rigidbody>().velocity.magnitude < 0.1f) {
+        if (transform.position.z > zlow && transform.position.z < zhigh && GetComponent<Rigidbody>().velocity.magnitude < 0.1f) {
             string rp = GetComponent<Piece>().player == 1 ? "WhiteQueen" : "BlackQueen";
-            GameObject thiss = Instantiate(Resources.Load<GameObject>("Pieces/" + rp));
-            thiss.transform.position = transform.position;
-            thiss.transform.rotation = transform.rotation;
-            thiss.GetComponent<Rigidbody>().velocity = GetComponent<Rigidbody>().velocity;
+            GameObject queen = Instantiate(Resources.Load<GameObject>("Pieces/" + rp));
+            queen.transform.position = transform.position;
+            queen.transform.rotation = transform.rotation;
+            queen.GetComponent<Rigidbody>().velocity = GetComponent<Rigidbody>().velocity;
             Camera.main.GetComponent<ChessScript>().PromotionClip(GetComponent<Piece>().player);
             Destroy(gameObject);
         }
