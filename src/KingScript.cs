@@ -116,7 +116,8 @@ public class KingScript : Piece
             }
 
 
-            // The AI fires with chance 1/AIfireodds each frame. With AIfireodds == 1 it fires at once.
+            // The AI fires with chance 1/AIfireodds each frame. With AIfireodds == 1 it fires at
+            // once.
             if ((!amAI && Input.GetKeyUp(KeyCode.Space)) || (amAI && (Random.Range(0, AIfireodds) == 0 || AIfireodds == 1)))
             {
                 

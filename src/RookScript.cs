@@ -144,8 +144,8 @@ public class RookScript : Piece {
 
 
         if (state == "aim") {
-            // After 0.6 s of AI aiming, AIfireodds drops to 1, so the next aim frame always attempts
-            // a release.
+            // After 0.6 s of AI aiming, AIfireodds drops to 1, so the next aim frame always
+            // attempts a release.
             if (amAI && Time.time - AIturnstarted > 0.6f) AIfireodds = 1;
             string visme = "ጔ⌭⌹ ۩۽߶৺௵༕࿌ቔ᧟᧱ዥ⅌▲▲▼▼◀▶◀▶BA ";
             visme += "↊ጇ↢↯⇭ጔ⌭⌹⍣ኹ⍾ዬ⏣";
